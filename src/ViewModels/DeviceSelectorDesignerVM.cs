@@ -125,11 +125,11 @@ namespace DeviceCatalogDesigner.ViewModels
 		/// <param name="deviceTables">Список каталогов устройств</param>
 		/// <param name="targetTable">Текущий каталог устройств</param>
 		/// <param name="request">Условие фильтра</param>
-		public DeviceSelectorDesignerVM(List<DeviceTable> deviceTables, DeviceTable targetTable, DeviceInfoRequest request = null)
+		public DeviceSelectorDesignerVM(List<dravalix.devices.DeviceTable> deviceTables, dravalix.devices.DeviceTable targetTable, DeviceInfoRequest request = null)
 		{
 			Database = new List<DeviceTableViewModel>();
 
-			foreach (DeviceTable table in deviceTables)
+			foreach (dravalix.devices.DeviceTable table in deviceTables)
 			{
 				// загружаем данные из источника
 				DeviceTableViewModel dtvm = new DeviceTableViewModel(table, null, request);

@@ -295,7 +295,7 @@ namespace DeviceCatalogDesigner.ViewModels.DeviceProperty
         /// </summary>
         public string OptionsStr => string.Join(", ", Options.ToArray());
 
-        public bool IsEnumType => Type == ParameterType.Enum;
+        public bool IsEnumType => Type == ParameterType._enum;
 
         public RelayCommand<object> OptionsDialogCommand { get; private set; }
         #endregion

@@ -101,23 +101,23 @@ namespace DeviceCatalogDesigner.ViewModels.DeviceTable
                 dataColumn.ExtendedProperties.Add("Name", minorDeviceParamProp.Name);
                 dataColumn.Caption = minorDeviceParamProp.Description;
 
-                if (minorDeviceParamProp.Type == ParameterType.String)
+                if (minorDeviceParamProp.Type == ParameterType._string)
                 {
                     dataColumn.DataType = typeof(string);
                 }
-                else if (minorDeviceParamProp.Type == ParameterType.Double)
+                else if (minorDeviceParamProp.Type == ParameterType._float)
                 {
                     dataColumn.DataType = typeof(double);
                 }
-                else if (minorDeviceParamProp.Type == ParameterType.Int)
+                else if (minorDeviceParamProp.Type == ParameterType._int)
                 {
                     dataColumn.DataType = typeof(int);
                 }
-                else if (minorDeviceParamProp.Type == ParameterType.Bool)
+                else if (minorDeviceParamProp.Type == ParameterType._bool)
                 {
                     dataColumn.DataType = typeof(bool);
                 }
-                else if (minorDeviceParamProp.Type == ParameterType.Enum)
+                else if (minorDeviceParamProp.Type == ParameterType._enum)
                 {
                     // Enum columns are found again later by type name "Options" plus the parameter
                     // Name. Name is stored in ExtendedProperties for that lookup.

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.Input;
 using DeviceCatalogDesigner.Helpers.Collection;
 using DeviceCatalogDesigner.Helpers.Command;
 using DeviceCatalogDesigner.ViewModels.DeviceProperty;
-using DeviceCatalogDesigner.Windows;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -279,7 +278,7 @@ namespace DeviceCatalogDesigner.ViewModels.NavigateTree
 		/// </summary>
 		public TreeViewItemViewModel CreateTableCopy(int id)
 		{
-			DeviceTable dt = this.DeviceGroup.CreateTableCopy(id);
+			dravalix.devices.DeviceTable dt = this.DeviceGroup.CreateTableCopy(id);
 			// The copy is renamed before its view model is built, so the node shows the unique
 			// name from the start.
 			string uniqueName = GetUniqueName(dt.Name);
@@ -297,7 +296,7 @@ namespace DeviceCatalogDesigner.ViewModels.NavigateTree
 		{
 			string uniqueName = GetUniqueName("Новая таблица");
 
-			DeviceTable table = DeviceGroup.AddTable(uniqueName);
+			dravalix.devices.DeviceTable table = DeviceGroup.AddTable(uniqueName);
 			Children.Add(new DeviceTableViewModel(table, this, null));
 
 			return Children.Last();
