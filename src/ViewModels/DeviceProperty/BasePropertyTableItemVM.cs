@@ -81,7 +81,7 @@ namespace DeviceCatalogDesigner.ViewModels.DeviceProperty
                 // Names must be unique across the base props and any child base props. The ==
                 // comparison is case-sensitive. This parameter's own current name never triggers
                 // the check, because an equal value already returned above.
-                foreach (var minorDeviceParamProp in _parentVm.CollectBaseProps)
+                foreach (var minorDeviceParamProp in _parentVm.CollectBaseProps ?? [])
                 {
                     if (minorDeviceParamProp.Name == value)
                     {

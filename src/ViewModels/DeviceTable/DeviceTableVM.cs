@@ -416,7 +416,7 @@ namespace DeviceCatalogDesigner.ViewModels.DeviceTable
 
         private bool ExportToExcelCmd_CanExecute()
         {
-            return DataTable.Rows.Count > 0;
+            return DataTable?.Rows.Count > 0;
         }
 
         //команда импорта
