@@ -1,39 +1,70 @@
 using System.Collections.Generic;
+using System.Linq;
+using DeviceCatalogDesigner.ViewModels;
+using DeviceCatalogDesigner.ViewModels.NavigateTree;
 using dravalix.devices;
+using Xunit;
+
+// The view models talk through the toolkit's default messengers and the host's singletons.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace DeviceCatalogDesigner.Tests;
 
-/// <summary>A small catalog made with the stand-in's own methods, as the host would hand it in.</summary>
-internal static class Catalog
+/// <summary>
+/// A small catalog made with the stand-in's own methods, as the host would hand it in, and the
+/// catalog window's view model over it.
+/// </summary>
+internal sealed class Catalog
 {
+    public readonly List<DeviceType> Types;
+    public readonly DeviceCatalogDesignerVM Vm;
+    public readonly DeviceParameter Size, Material, Pressure, Flow;
+
     /// <summary>
-    /// "Клапаны" (Id 2): base "Ду" (int, mm, mandatory) and "Материал" (enum Сталь, Чугун);
-    /// group "Запорные" with table "Шаровые" (two devices) and "Задвижки". "Насосы" (Id 1): group "Центробежные"
-    /// with subgroup "Консольные". Given out of Id order.
+    /// "Клапаны" (Id 2): Ду (int, мм, mandatory), Материал (enum Сталь, Чугун); group "Запорные" adds
+    /// Давление (float, МПа) and holds the tables "Шаровые" (two devices) and "Задвижки". "Насосы" (Id 1):
+    /// Подача (float); "Центробежные" > "Консольные" > table "К" (one device). Given out of Id order.
     /// </summary>
-    public static List<DeviceType> Make()
+    public Catalog()
     {
         var valves = new DeviceType { Id = 2, Name = "Клапаны" };
-        var size = valves.AddBaseProp();
-        size.Name = "Ду";
-        size.Type = ParameterType._int;
-        size.Dimension = ParameterDimension.Length;
-        size.Unit = "мм";
-        size.Obligation = true;
-        var material = valves.AddBaseProp();
-        material.Name = "Материал";
-        material.Type = ParameterType._enum;
-        material.Options = ["Сталь", "Чугун"];
-
+        Size = Named(valves.AddBaseProp(), "Ду", ParameterType._int);
+        Size.Dimension = ParameterDimension.Length;
+        Size.Unit = "мм";
+        Size.Obligation = true;
+        Material = Named(valves.AddBaseProp(), "Материал", ParameterType._enum);
+        Material.Options = ["Сталь", "Чугун"];
         var shutoff = valves.AddGroup("Запорные");
+        Pressure = Named(shutoff.AddBaseProp(), "Давление", ParameterType._float);
+        Pressure.Unit = "МПа";
         var ball = shutoff.AddTable("Шаровые");
-        AddDevice(ball, size, "15", material, "0");
-        AddDevice(ball, size, "25", material, "1");
+        AddDevice(ball, Size, "15", Material, "0", Pressure, "1.6");
+        AddDevice(ball, Size, "25", Material, "1", Pressure, "4");
         shutoff.AddTable("Задвижки");
 
         var pumps = new DeviceType { Id = 1, Name = "Насосы" };
-        pumps.AddGroup("Центробежные").AddGroup("Консольные");
-        return [valves, pumps];
+        Flow = Named(pumps.AddBaseProp(), "Подача", ParameterType._float);
+        AddDevice(pumps.AddGroup("Центробежные").AddGroup("Консольные").AddTable("К"), Flow, "12.5");
+
+        Types = [valves, pumps];
+        Vm = new DeviceCatalogDesignerVM(Types);
+    }
+
+    public DeviceMainViewModel Root => Vm.Database[0];
+    public DeviceTypeViewModel Pumps => (DeviceTypeViewModel)Root.Children[0];
+    public DeviceTypeViewModel Valves => (DeviceTypeViewModel)Root.Children[1];
+    public DeviceGroupViewModel Shutoff => (DeviceGroupViewModel)Valves.Children[0];
+    public DeviceGroupViewModel Centrifugal => (DeviceGroupViewModel)Pumps.Children[0];
+    public DeviceTableViewModel Ball => (DeviceTableViewModel)Shutoff.Children.Single(c => c.Name == "Шаровые");
+    public DeviceTableViewModel Gate => (DeviceTableViewModel)Shutoff.Children.Single(c => c.Name == "Задвижки");
+
+    public List<DeviceTable> Tables => [Ball.DeviceTable, Gate.DeviceTable, Centrifugal.DeviceGroup.GroupsList[0].Tables[0]];
+
+    private static DeviceParameter Named(DeviceParameter prop, string name, ParameterType type)
+    {
+        prop.Name = name;
+        prop.Type = type;
+        return prop;
     }
 
     public static void AddDevice(DeviceTable table, params object[] propValues)
@@ -46,4 +77,6 @@ internal static class Catalog
             prop.Value = (string)propValues[i + 1];
         }
     }
+
+    public static string ValueOf(Device device, DeviceParameter prop) => device.Props.Single(p => p.Guid == prop.Guid).Value;
 }
