@@ -33,7 +33,7 @@ public static class DataTableExtensions
                     DBNull => Blank.Value,
                     bool b => b,
                     string s => s,
-                    _ when columns[c].DataType.IsEnum => System.Enum.GetName(columns[c].DataType, value),
+                    _ when columns[c].DataType.IsEnum => System.Enum.GetName(columns[c].DataType, value) is { } option ? option : Blank.Value,
                     _ => System.Convert.ToDouble(value, CultureInfo.InvariantCulture)
                 };
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using CommunityToolkit.Mvvm.Messaging;
@@ -21,7 +22,7 @@ public class DeviceTableTests
     }
 
     private static string[] Values(DataTable grid) =>
-        grid.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray.Skip(1))).ToArray();
+        grid.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray.Skip(1).Select(v => Convert.ToString(v, CultureInfo.InvariantCulture)))).ToArray();
 
     [Fact]
     public void GridHasAColumnPerBasePropertyAndARowPerDevice()
