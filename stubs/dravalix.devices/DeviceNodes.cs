@@ -35,12 +35,12 @@ public abstract class DeviceNode
         return path;
     }
 
-    /// <summary>One more than the largest id in the list, so a new id is unique in it.</summary>
-    internal static int NextId(IEnumerable<DeviceNode> nodes) => nodes.Select(n => n.Id).DefaultIfEmpty().Max() + 1;
+    /// <summary>One more than the largest of the ids, so a new id is unique among them.</summary>
+    internal static int NextId(IEnumerable<int> ids) => ids.DefaultIfEmpty().Max() + 1;
 
     internal static DeviceGroup AddGroupTo(DeviceNode parent, List<DeviceGroup> groups, string name)
     {
-        var group = new DeviceGroup { Id = NextId(groups), Name = name, Parent = parent };
+        var group = new DeviceGroup { Id = NextId(groups.Select(g => g.Id)), Name = name, Parent = parent };
         groups.Add(group);
         return group;
     }
@@ -92,7 +92,7 @@ public class DeviceGroup : DeviceBranch
 
     public DeviceTable AddTable(string name)
     {
-        var table = new DeviceTable { Id = NextId(Tables), Name = name, Parent = this };
+        var table = new DeviceTable { Id = NextId(Tables.Select(t => t.Id)), Name = name, Parent = this };
         Tables.Add(table);
         return table;
     }
@@ -163,7 +163,7 @@ public class DeviceTable : DeviceBranch
 
     public Device AddDevice()
     {
-        var device = new Device { Id = DevicesList.Select(d => d.Id).DefaultIfEmpty().Max() + 1 };
+        var device = new Device { Id = NextId(DevicesList.Select(d => d.Id)) };
         DevicesList.Add(device);
         return device;
     }
