@@ -92,6 +92,8 @@ public class DeviceTableTests
         ball.SelectedDeviceParameterValue = "25";
 
         Assert.Equal(25, Assert.Single(grid.DefaultView.Cast<DataRowView>())["Ду (мм) *"]);
+        ball.SelectedDeviceParameter = ball.BasePropsColl.CollectBaseProps.Single(p => p.Name == "Материал");
+        Assert.Null(ball.SelectedDeviceParameterValue);
         ball.ClearFilterCmd.Execute(null);
         Assert.Null(ball.SelectedDeviceParameter);
         Assert.Equal(2, grid.DefaultView.Count);

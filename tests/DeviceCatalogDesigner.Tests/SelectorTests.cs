@@ -54,6 +54,16 @@ public class SelectorTests
     }
 
     [Fact]
+    public void SetObserverRegistersEachManagerWithTheHost()
+    {
+        new DeviceCatalogManager().SetObserver();
+        new DeviceSelectorManager().SetObserver();
+
+        Assert.IsType<DeviceCatalogManager>(CatalogManager.GetInstance.Observer);
+        Assert.IsType<DeviceSelectorManager>(SelectorManager.GetInstance.Observer);
+    }
+
+    [Fact]
     public void HelpOfBothWindowsReachesTheHostsHelp()
     {
         var asked = 0;

@@ -316,7 +316,7 @@ namespace DeviceCatalogDesigner.ViewModels.NavigateTree
                 _selectedDeviceParameterValue = value;
                 RaisePropertyChanged(() => SelectedDeviceParameterValue);
 
-                if (SelectedDeviceParameter != null)
+                if (SelectedDeviceParameter != null && value != null)
                 {
                     #region Apply filter parameters and values
 
