@@ -337,7 +337,7 @@ namespace DeviceCatalogDesigner.ViewModels.NavigateTree
                     // Square brackets let the column name hold spaces. Doubled quotes keep the
                     // value a single string literal in the DataView filter, so O'Ring becomes
                     // 'O''Ring'. The comparison is textual.
-                    if (param != null && _selectedDeviceParameterValue != null)
+                    if (param != null)
                     {
                         _deviceTableVm.DataTable.DefaultView.RowFilter =
                             $"[{param}] = '{_selectedDeviceParameterValue.Replace("'", "''")}'";
