@@ -48,6 +48,7 @@ public class DeviceTableTests
     {
         var catalog = new Catalog();
         Catalog.AddDevice(catalog.Ball.DeviceTable);
+        Catalog.AddDevice(catalog.Ball.DeviceTable, catalog.Size, "");
 
         var grid = Grid(catalog.Ball);
 
@@ -57,6 +58,8 @@ public class DeviceTableTests
         Assert.Equal(0.0, row["Давление (МПа)"]);
         Assert.Equal(DataRowState.Modified, row.RowState);
         Assert.Equal(DataRowState.Added, grid.Rows[0].RowState);
+        // An empty saved value in an int column reads as 0.
+        Assert.Equal(0, grid.Rows[3]["Ду (мм) *"]);
     }
 
     [Fact]

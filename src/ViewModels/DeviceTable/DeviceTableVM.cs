@@ -205,7 +205,7 @@ namespace DeviceCatalogDesigner.ViewModels.DeviceTable
                         }
                         else if (column.DataType == typeof(int))
                         {
-                            row[column] = value == null && !column.AllowDBNull ? 0 : Convert.ToInt32(value);
+                            row[column] = string.IsNullOrWhiteSpace(value) ? 0 : Convert.ToInt32(value);
                         }
                         else if (column.DataType == typeof(bool))
                         {
@@ -444,6 +444,9 @@ namespace DeviceCatalogDesigner.ViewModels.DeviceTable
             {
                 foreach (DataRow item in DataTable.Rows)
                 {
+                    // A row deleted in the grid stays in Rows, and its device is already removed.
+                    if (item.RowState == DataRowState.Deleted)
+                        continue;
                     var currentId = (int)item["ID"];
                     _parentVm.DeviceTable.RemoveDevice(currentId);
                 }
