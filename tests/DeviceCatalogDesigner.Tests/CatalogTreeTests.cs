@@ -1,4 +1,5 @@
 using System.Linq;
+using DeviceCatalogDesigner.ViewModels;
 using DeviceCatalogDesigner.ViewModels.NavigateTree;
 using Xunit;
 
@@ -41,6 +42,12 @@ public class CatalogTreeTests
         vm.AddGroupCmd.Execute(null);
         Assert.Equal(["Консольные", "Новая группа"], catalog.Centrifugal.DeviceGroup.GroupsList.Select(g => g.Name));
         Assert.Same(catalog.Centrifugal.Children[1], vm.SelectedItem);
+
+        // A group that holds tables and a subgroup shows both when the catalog is loaded again.
+        vm.SelectedItem = catalog.Shutoff;
+        vm.AddGroupCmd.Execute(null);
+        var reloaded = new DeviceCatalogDesignerVM(catalog.Types).Database[0].Children[1].Children[0];
+        Assert.Equal(["Задвижки", "Шаровые", "Новая группа"], reloaded.Children.Select(c => c.Name));
     }
 
     [Fact]

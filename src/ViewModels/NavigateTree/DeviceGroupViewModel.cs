@@ -403,8 +403,7 @@ namespace DeviceCatalogDesigner.ViewModels.NavigateTree
 		/// </summary>
 		private void LoadChildren()
 		{
-			// A group with tables shows only its tables, sorted by name. GroupsList is loaded only
-			// when there are no tables, and in its stored order.
+			// A group shows its tables, sorted by name, and then GroupsList in its stored order.
 			if (this.DeviceGroup.Tables != null && this.DeviceGroup.Tables.Count > 0)
 			{
 				foreach (var t in this.DeviceGroup.Tables)
@@ -414,12 +413,10 @@ namespace DeviceCatalogDesigner.ViewModels.NavigateTree
 
 				Children.Sort(s => s.Name);
 			}
-			else
+
+			foreach (var g in this.DeviceGroup.GroupsList)
 			{
-				foreach (var g in this.DeviceGroup.GroupsList)
-				{
-					Children.Add(new DeviceGroupViewModel(g, null, this));
-				}
+				Children.Add(new DeviceGroupViewModel(g, null, this));
 			}
 		}
 

@@ -138,8 +138,9 @@ namespace DeviceCatalogDesigner.ViewModels.NavigateTree
 
 		public void RaiseCountPropertyChanged()
 		{
-			// Only the group and device counts are announced here.
+			// The group, table and device counts are announced here.
 			RaisePropertyChanged(() => GroupCount);
+			RaisePropertyChanged(() => TableCount);
 			RaisePropertyChanged(() => DeviceCount);
 		}
 
