@@ -96,9 +96,10 @@ public partial class TablePage : Page
 	{
 		if (e.EditingElement is not ComboBox) return;
 
-		// The selected index is read one item past the column's display index: a combo shown at
-		// index 2 reads ItemArray[3]. If the value is not an int, the selection is left as it is.
-		if (!int.TryParse((e.Row.Item as DataRowView)?.Row.ItemArray[e.Column.DisplayIndex + 1].ToString(), out var index)) return;
+		// The selected index is read one item past the column's place in Columns, which dragging
+		// a column does not change: the third column reads ItemArray[3], after the hidden ID. If
+		// the value is not an int, the selection is left as it is.
+		if (!int.TryParse((e.Row.Item as DataRowView)?.Row.ItemArray[((DataGrid)sender).Columns.IndexOf(e.Column) + 1].ToString(), out var index)) return;
 
 		((ComboBox)e.EditingElement).SelectedIndex = index;
 	}
@@ -120,10 +121,10 @@ public partial class TablePage : Page
 				{
 					if (dataGrid.ItemContainerGenerator.ContainerFromIndex(row) is DataGridRow gridRow)
 					{
-						if (!int.TryParse((gridRow.Item as DataRowView)?.Row.ItemArray[column.DisplayIndex + 1].ToString(), out var index))
+						if (!int.TryParse((gridRow.Item as DataRowView)?.Row.ItemArray[dataGrid.Columns.IndexOf(column) + 1].ToString(), out var index))
 							continue;
 
-						if (dataGrid.GetCell(gridRow, column.DisplayIndex) is { } cell) 
+						if (dataGrid.GetCell(gridRow, dataGrid.Columns.IndexOf(column)) is { } cell) 
 							((ComboBox)cell.Content).SelectedIndex = index;
 					}
 				}
@@ -145,10 +146,10 @@ public partial class TablePage : Page
 
 				if (dataGrid.ItemContainerGenerator.ContainerFromItem((DataRowView)e.NewItem) is DataGridRow gridRow)
 				{
-					if (!int.TryParse((e.NewItem as DataRowView)?.Row.ItemArray[column.DisplayIndex + 1].ToString(), out var index))
+					if (!int.TryParse((e.NewItem as DataRowView)?.Row.ItemArray[dataGrid.Columns.IndexOf(column) + 1].ToString(), out var index))
 						continue;
 
-					if (dataGrid.GetCell(gridRow, column.DisplayIndex) is {} cell) 
+					if (dataGrid.GetCell(gridRow, dataGrid.Columns.IndexOf(column)) is {} cell) 
 						((ComboBox)cell.Content).SelectedIndex = index;
 				}
 			}
@@ -170,10 +171,10 @@ public partial class TablePage : Page
 				{
 					if (dataGrid.ItemContainerGenerator.ContainerFromIndex(row) is DataGridRow gridRow)
 					{
-						if (!int.TryParse((gridRow.Item as DataRowView)?.Row.ItemArray[column.DisplayIndex + 1].ToString(), out var index))
+						if (!int.TryParse((gridRow.Item as DataRowView)?.Row.ItemArray[dataGrid.Columns.IndexOf(column) + 1].ToString(), out var index))
 							continue;
 
-						if (dataGrid.GetCell(gridRow, column.DisplayIndex) is { } cell) 
+						if (dataGrid.GetCell(gridRow, dataGrid.Columns.IndexOf(column)) is { } cell) 
 							((ComboBox)cell.Content).SelectedIndex = index;
 					}
 				}
@@ -197,10 +198,10 @@ public partial class TablePage : Page
 					
 					if (dataGrid.ItemContainerGenerator.ContainerFromIndex(row) is DataGridRow gridRow)
 					{
-						if (!int.TryParse((gridRow.Item as DataRowView)?.Row.ItemArray[column.DisplayIndex + 1].ToString(), out var index))
+						if (!int.TryParse((gridRow.Item as DataRowView)?.Row.ItemArray[dataGrid.Columns.IndexOf(column) + 1].ToString(), out var index))
 							continue;
 
-						if (dataGrid.GetCell(gridRow, column.DisplayIndex) is { } cell)
+						if (dataGrid.GetCell(gridRow, dataGrid.Columns.IndexOf(column)) is { } cell)
 							((ComboBox)cell.Content).SelectedIndex = index;
 					}
 				}
