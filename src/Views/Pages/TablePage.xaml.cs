@@ -117,14 +117,15 @@ public partial class TablePage : Page
 		{
 			if (column is DataGridComboBoxColumn)
 			{
+				var columnIndex = dataGrid.Columns.IndexOf(column);
 				for (int row = 0; row < dataGrid.Items.Count; row++)
 				{
 					if (dataGrid.ItemContainerGenerator.ContainerFromIndex(row) is DataGridRow gridRow)
 					{
-						if (!int.TryParse((gridRow.Item as DataRowView)?.Row.ItemArray[dataGrid.Columns.IndexOf(column) + 1].ToString(), out var index))
+						if (!int.TryParse((gridRow.Item as DataRowView)?.Row.ItemArray[columnIndex + 1].ToString(), out var index))
 							continue;
 
-						if (dataGrid.GetCell(gridRow, dataGrid.Columns.IndexOf(column)) is { } cell) 
+						if (dataGrid.GetCell(gridRow, columnIndex) is { } cell) 
 							((ComboBox)cell.Content).SelectedIndex = index;
 					}
 				}
@@ -140,16 +141,17 @@ public partial class TablePage : Page
 		{
 			if (column is DataGridComboBoxColumn)
 			{
+				var columnIndex = dataGrid.Columns.IndexOf(column);
 				// This forces the new row's container to be generated so that ContainerFromItem
 				// can find it.
 				dataGrid.UpdateLayout();
 
 				if (dataGrid.ItemContainerGenerator.ContainerFromItem((DataRowView)e.NewItem) is DataGridRow gridRow)
 				{
-					if (!int.TryParse((e.NewItem as DataRowView)?.Row.ItemArray[dataGrid.Columns.IndexOf(column) + 1].ToString(), out var index))
+					if (!int.TryParse((e.NewItem as DataRowView)?.Row.ItemArray[columnIndex + 1].ToString(), out var index))
 						continue;
 
-					if (dataGrid.GetCell(gridRow, dataGrid.Columns.IndexOf(column)) is {} cell) 
+					if (dataGrid.GetCell(gridRow, columnIndex) is {} cell) 
 						((ComboBox)cell.Content).SelectedIndex = index;
 				}
 			}
@@ -167,14 +169,15 @@ public partial class TablePage : Page
 		{
 			if (column is DataGridComboBoxColumn)
 			{
+				var columnIndex = dataGrid.Columns.IndexOf(column);
 				for (int row = 0; row < dataGrid.Items.Count; row++)
 				{
 					if (dataGrid.ItemContainerGenerator.ContainerFromIndex(row) is DataGridRow gridRow)
 					{
-						if (!int.TryParse((gridRow.Item as DataRowView)?.Row.ItemArray[dataGrid.Columns.IndexOf(column) + 1].ToString(), out var index))
+						if (!int.TryParse((gridRow.Item as DataRowView)?.Row.ItemArray[columnIndex + 1].ToString(), out var index))
 							continue;
 
-						if (dataGrid.GetCell(gridRow, dataGrid.Columns.IndexOf(column)) is { } cell) 
+						if (dataGrid.GetCell(gridRow, columnIndex) is { } cell) 
 							((ComboBox)cell.Content).SelectedIndex = index;
 					}
 				}
@@ -190,6 +193,7 @@ public partial class TablePage : Page
 		{
 			if (column is DataGridComboBoxColumn)
 			{
+				var columnIndex = dataGrid.Columns.IndexOf(column);
 				for (int row = 0; row < dataGrid.Items.Count; row++)
 				{
 					// Sorting regenerates the rows. Layout is refreshed before each lookup so that
@@ -198,10 +202,10 @@ public partial class TablePage : Page
 					
 					if (dataGrid.ItemContainerGenerator.ContainerFromIndex(row) is DataGridRow gridRow)
 					{
-						if (!int.TryParse((gridRow.Item as DataRowView)?.Row.ItemArray[dataGrid.Columns.IndexOf(column) + 1].ToString(), out var index))
+						if (!int.TryParse((gridRow.Item as DataRowView)?.Row.ItemArray[columnIndex + 1].ToString(), out var index))
 							continue;
 
-						if (dataGrid.GetCell(gridRow, dataGrid.Columns.IndexOf(column)) is { } cell)
+						if (dataGrid.GetCell(gridRow, columnIndex) is { } cell)
 							((ComboBox)cell.Content).SelectedIndex = index;
 					}
 				}
